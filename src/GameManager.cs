@@ -631,8 +631,8 @@ public class GameManager : MonoBehaviour
 		SoundManager.Ins.PlayCompeleteTableMusic();
 
 		// The star is added after this check, so with 3, 7, 11 stars the check passes and the rate
-		// prompt shows as the 4th, 8th, 12th star is earned, unless the gift state is set.
-		if (!MainData.GetGiftState() && (MainData.GetStarCount + 1) % 4 == 0)
+		// prompt shows as the 4th, 8th, 12th star is earned, while the gift is still unused.
+		if (MainData.GetGiftState() && (MainData.GetStarCount + 1) % 4 == 0)
 		{
 			StartCoroutine(this.ShowRatePopup());
 		}

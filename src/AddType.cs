@@ -1,0 +1,1 @@
+public enum AddType { VIDEO_PLAY }

@@ -1,0 +1,4 @@
+/// <summary>
+/// The order is the leaderboard's tab index.
+/// </summary>
+public enum BoardType { Main, Month, Weakly }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset that holds raw data bytes.
+/// </summary>
+public class BytePool : ScriptableObject
+{
+    public byte[] bytes;
+}

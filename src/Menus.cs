@@ -1,0 +1,1 @@
+public enum Menus { Main, ChooseTable, Gamplay, Hint, Purchase, Leaderborad }
