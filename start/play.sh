@@ -9,5 +9,5 @@ port=${PORT:-18765}
 mono stubs/GameServer/bin/Debug/net48/GameServer.exe "$port" start/message.json >/dev/null &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-sleep 1
+for i in $(seq 100); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
 http_proxy=http://127.0.0.1:$port mono start/bin/Debug/net48/Start.exe "${1:-save}"
