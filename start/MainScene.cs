@@ -114,9 +114,7 @@ public static class MainScene
         QuestionUI question = row.AddComponent<QuestionUI>();
         Set(question, "numberText", Label(row.transform, "Number", ""));
         Set(question, "clueText", Label(row.transform, "Clue", ""));
-        Text answer = Label(row.transform, "Answer", "");
-        answer.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 40);
-        Set(question, "answerText", answer);
+        Set(question, "answerText", Label(row.transform, "Answer", ""));
         return row;
     }
 
@@ -197,12 +195,14 @@ public static class MainScene
         gameplay.mainGameMenu = game;
         Set(gameplay, "tableNumberText", Label(game.transform, "Table Number", ""));
         GameObject questions = Make("Questions", game.transform);
+        questions.transform.localPosition = new Vector3(0, 2, 0);
         Set(gameplay, "questionSection", questions.AddComponent<QuestionSection>());
         for (int i = 0; i < 7; i++)
         {
             QuestionRow(questions.transform);
         }
         GameObject bar = Make("Input Bar", game.transform);
+        bar.transform.localPosition = new Vector3(0, -2, 0);
         InputAnswer input = bar.AddComponent<InputAnswer>();
         Set(input, "background", bar.AddComponent<Image>());
         Set(input, "warningColor", Color.red);
@@ -218,10 +218,11 @@ public static class MainScene
         MakeButton(game.transform, "Reset", "از نو".faConvert()).onClick.AddListener(gameplay.OnGameReset);
         MakeButton(game.transform, "Clear", "پاک کردن".faConvert()).onClick.AddListener(gameplay.ResetAnswer);
         gameplay.textCarrier = Label(game.transform, "Flying Answer", "");
+        gameplay.textCarrier.GetComponent<RectTransform>().sizeDelta = inputText.GetComponent<RectTransform>().sizeDelta;
 
         gameplay.hintManager = BuildHint(obj.transform);
 
-        GameObject rewardObj = Make("Reward", obj.transform);
+        GameObject rewardObj = Make("Reward", game.transform);
         RewardSection reward = rewardObj.AddComponent<RewardSection>();
         GameObject smile = Picture(rewardObj.transform, "Smile", "smile").gameObject;
         Set(reward, "smile", smile.AddComponent<CanvasGroup>());
