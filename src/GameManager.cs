@@ -702,6 +702,8 @@ public class GameManager : MonoBehaviour
 						}
 					}
 					GameManager.currentMenu = GameManager.lastMenu;
+					// A shop opened from a popup kept the dark panel behind it; it goes with the shop.
+					this.blackPanel.SetActive(false);
 					StartCoroutine(this.purchase.FadeOff());
 					this.RefreshHUD();
 

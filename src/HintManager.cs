@@ -205,9 +205,9 @@ public class HintManager : MonoBehaviour
     {
         int length = game.BakedAnswer[selectedQuestion].Length;
         char[] _temp = new char[length * 2];
-        // The last two slots stay '\0'. Index 2 is then filled with the second letter, so this
-        // needs an answer of at least two letters.
-        for (int i = 0; i < _temp.Length - 2; i += 2)
+        // Every letter gets a slot; index 2 is then filled with the second letter, so this needs an
+        // answer of at least two letters.
+        for (int i = 0; i < _temp.Length; i += 2)
         {
             _temp[i] = '-';
             _temp[i + 1] = ' ';
@@ -223,7 +223,7 @@ public class HintManager : MonoBehaviour
     {
         int length = game.BakedAnswer[selectedQuestion].Length;
         char[] _temp = new char[length * 2];
-        for (int i = 0; i < _temp.Length - 2; i += 2)
+        for (int i = 0; i < _temp.Length; i += 2)
         {
             _temp[i] = '-';
             _temp[i + 1] = ' ';
