@@ -66,9 +66,25 @@ public static class DataStore
         }
     }
 
+    /// <summary>
+    /// The game saves from pool threads while the main thread may add to the same save; a write
+    /// that meets such a change serializes again rather than throw, since an exception here would
+    /// leave GameManager's save handle unsignalled.
+    /// </summary>
     public static void SaveData<T>(T data, string name)
     {
-        string json = JsonConvert.SerializeObject(data, settings);
+        string json = null;
+        for (int attempt = 1; json == null; attempt++)
+        {
+            try
+            {
+                json = JsonConvert.SerializeObject(data, settings);
+            }
+            catch (InvalidOperationException) when (attempt < 100)
+            {
+                System.Threading.Thread.Sleep(1);
+            }
+        }
         string path = GetPath(name);
         lock (fileLock)
         {

@@ -832,9 +832,12 @@ public class GameManager : MonoBehaviour
 	public void UnlockAllCategoty()
 	{
 		int startUnlock = saveData.lastLockPack;
-		for (int i = startUnlock; i < this.packData.Length; i++)
+		// Coin packs below lastLockPack may still be locked, so every pack is looked at; opened and
+		// completed packs keep their state.
+		for (int i = 0; i < this.packData.Length; i++)
 		{
-			saveData.ChangeCategoryState(10, this.packData[i].name);
+			if (saveData.GetPackState(this.packData[i].name) == 0)
+				saveData.ChangeCategoryState(10, this.packData[i].name);
 		}
 		// Plain write-back to the local; lastLockPack in saveData is not changed here.
 		startUnlock = this.packData.Length;

@@ -39,7 +39,10 @@ public static class MainScene
         game._gamePlay = BuildGameplay(root);
         Set(game, "leaderBorad", BuildLeaderBoard(root));
         Set(game, "header", BuildHeader(root, game, sound));
-        game.blackPanel = FullScreen(root, "Black Panel").gameObject;
+        // The dark panel only dims; the input panel, switched with it, blocks the touches.
+        Image black = FullScreen(root, "Black Panel");
+        black.raycastTarget = false;
+        game.blackPanel = black.gameObject;
         game.blackPanel.SetActive(false);
         Set(game, "ignorePanel", FullScreen(root, "Ignore Panel").gameObject);
         game.purchase = BuildPurchase(root);
