@@ -134,6 +134,8 @@ public abstract class SceneTest : IDisposable
     public void Dispose()
     {
         Player.Command("quit");
+        // Saves run on pool threads; they finish before the next test points the data folder elsewhere.
+        Thread.Sleep(200);
         if (server != null)
         {
             server.Stop();
