@@ -83,8 +83,7 @@ public static class MainScene
         prefabs.topBoardPrefab = BoardRow(prefabHolder, "Top Row", 40);
         prefabs.defualtBoardPrefab = BoardRow(prefabHolder, "Row", 30);
 
-        GameObject panel = Make("News Panel", prefabHolder);
-        panel.AddComponent<CanvasGroup>();
+        GameObject panel = Panel("News Panel", prefabHolder);
         NotificationPanel notification = panel.AddComponent<NotificationPanel>();
         Set(notification, "message", Label(panel.transform, "Message", ""));
         Set(notification, "loadImage", Picture(panel.transform, "Loading", "loading").transform);
@@ -156,8 +155,7 @@ public static class MainScene
 
     static MainMenu BuildMainMenu(Transform root)
     {
-        GameObject obj = Make("Main Menu", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("Main Menu", root);
         MainMenu menu = obj.AddComponent<MainMenu>();
         GameObject list = Make("Pack List", obj.transform);
         Set(menu, "packScroll", list.AddComponent<ScrollRect>());
@@ -171,8 +169,7 @@ public static class MainScene
 
     static ChooseTable BuildChooseTable(Transform root)
     {
-        GameObject obj = Make("Table List", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("Table List", root);
         ChooseTable choose = obj.AddComponent<ChooseTable>();
         choose.billboardName = Label(obj.transform, "Title", "");
         choose.grid = Make("Grid", obj.transform).transform;
@@ -193,8 +190,7 @@ public static class MainScene
         Gameplay gameplay = obj.AddComponent<Gameplay>();
         gameplay.answerColor = new Color(0f, 0.5f, 0f);
 
-        GameObject game = Make("Game", obj.transform);
-        game.AddComponent<CanvasGroup>();
+        GameObject game = Panel("Game", obj.transform);
         gameplay.mainGameMenu = game;
         Set(gameplay, "tableNumberText", Label(game.transform, "Table Number", ""));
         GameObject questions = Make("Questions", game.transform);
@@ -239,8 +235,7 @@ public static class MainScene
 
     static HintManager BuildHint(Transform parent)
     {
-        GameObject obj = Make("Hint Panel", parent);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("Hint Panel", parent);
         HintManager hint = obj.AddComponent<HintManager>();
         hint.hintCost = new[] { 20, 40, 80 };
         GameObject list = Make("Clue List", obj.transform);
@@ -270,8 +265,7 @@ public static class MainScene
 
     static LeaderBoard BuildLeaderBoard(Transform root)
     {
-        GameObject obj = Make("Leaderboard", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("Leaderboard", root);
         LeaderBoard leaderBoard = obj.AddComponent<LeaderBoard>();
         string[] titles = { "همه", "ماه", "هفته" };
         Board[] boards = new Board[3];
@@ -318,8 +312,7 @@ public static class MainScene
 
     static PurchaseManager BuildPurchase(Transform root)
     {
-        GameObject obj = Make("Shop", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("Shop", root);
         PurchaseManager purchase = obj.AddComponent<PurchaseManager>();
         purchase.log = Label(obj.transform, "Log", "");
         purchase.log.gameObject.SetActive(false);
@@ -349,8 +342,7 @@ public static class MainScene
 
     static PopUp BuildPopUp(Transform root)
     {
-        GameObject obj = Make("PopUp", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("PopUp", root);
         PopUp popUp = obj.AddComponent<PopUp>();
         Set(popUp, "context", Label(obj.transform, "Message", ""));
         Set(popUp, "yes", MakeButton(obj.transform, "Yes", ""));
@@ -361,8 +353,7 @@ public static class MainScene
 
     static UserManager BuildUserPanel(Transform root)
     {
-        GameObject obj = Make("User Panel", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("User Panel", root);
         UserManager user = obj.AddComponent<UserManager>();
         GameObject creation = Make("Sign Up", obj.transform);
         Set(user, "creationPart", creation);
@@ -380,8 +371,7 @@ public static class MainScene
 
     static NewsBoardManager BuildNewsBoard(Transform root)
     {
-        GameObject obj = Make("News Board", root);
-        obj.AddComponent<CanvasGroup>();
+        GameObject obj = Panel("News Board", root);
         NewsBoardManager board = obj.AddComponent<NewsBoardManager>();
         Set(board, "content", Make("Panels", obj.transform).transform);
         obj.SetActive(false);
@@ -409,6 +399,13 @@ public static class MainScene
         {
             obj.transform.SetParent(parent, false);
         }
+        return obj;
+    }
+
+    static GameObject Panel(string name, Transform parent)
+    {
+        GameObject obj = Make(name, parent);
+        obj.AddComponent<CanvasGroup>();
         return obj;
     }
 
