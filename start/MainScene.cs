@@ -38,14 +38,11 @@ public static class MainScene
         game.chooseMenu = BuildChooseTable(root);
         game._gamePlay = BuildGameplay(root);
         Set(game, "leaderBorad", BuildLeaderBoard(root));
-        Set(game, "header", BuildHeader(root, game, sound));
-        // The dark panel only dims; the input panel, switched with it, blocks the touches.
-        Image black = FullScreen(root, "Black Panel");
-        black.raycastTarget = false;
-        game.blackPanel = black.gameObject;
+        game.blackPanel = FullScreen(root, "Black Panel").gameObject;
         game.blackPanel.SetActive(false);
-        Set(game, "ignorePanel", FullScreen(root, "Ignore Panel").gameObject);
         game.purchase = BuildPurchase(root);
+        Set(game, "header", BuildHeader(root, game, sound));
+        Set(game, "ignorePanel", FullScreen(root, "Ignore Panel").gameObject);
         game.popupMenu = BuildPopUp(root);
         Set(game, "userManager", BuildUserPanel(root));
         Set(game, "boardManager", BuildNewsBoard(root));
@@ -314,6 +311,7 @@ public static class MainScene
     {
         GameObject obj = Panel("Shop", root);
         PurchaseManager purchase = obj.AddComponent<PurchaseManager>();
+        FullScreen(obj.transform, "Background");
         purchase.log = Label(obj.transform, "Log", "");
         purchase.log.gameObject.SetActive(false);
         PurchaseData data = Resources.Load<PurchaseData>("PurchaseData");
@@ -384,6 +382,7 @@ public static class MainScene
         SlideManager slides = obj.AddComponent<SlideManager>();
         GameObject menuObj = Make("Slides", obj.transform);
         SlideMenu menu = menuObj.AddComponent<SlideMenu>();
+        FullScreen(menuObj.transform, "Background");
         Set(menu, "background", Picture(menuObj.transform, "Slide", null));
         Set(menu, "nextButton", MakeButton(menuObj.transform, "Next", "بعدی".faConvert()));
         Set(menu, "nextAssistor", MakeButton(menuObj.transform, "Next Assistor", ""));

@@ -9,6 +9,7 @@ public class JobTests : SceneTest
         StartGame(keepTutorial: true);
         Assert.Equal(600, MainData.GetCoinCount);
         Assert.Contains("image: tutorial1-1", Screen());
+        Assert.Contains("did not land", Command("click Leaderboard"));
         Click("Next");
         Assert.Contains("image: tutorial1-2", Screen());
         Click("Next");

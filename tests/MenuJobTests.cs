@@ -84,9 +84,12 @@ public class MenuJobTests : SceneTest
     public void CoinShopBuysThroughTheMarketAndGoesBack()
     {
         StartGame();
-        ClickPack("آغاز");
+        OpenFirstTable();
+        Click("Hint");
+        Wait(1);
         Click("Shop");
         Wait(1);
+        Assert.Contains("did not land", Command("click Clue 2"));
         Click("Buy Coin_1");
         Wait(0.1f);
         Assert.False(PurchaseManager.IsPurchasing);
@@ -100,10 +103,13 @@ public class MenuJobTests : SceneTest
         Click("Back");
         Wait(1);
         Assert.DoesNotContain("Buy Coin", Screen());
-        Assert.Contains("] Table 1:", lastScreen);
+        Assert.Contains("] Clue 2:", lastScreen);
 
-        Click("Back");
-        Wait(1);
+        for (int i = 0; i < 3; i++)
+        {
+            Click("Back");
+            Wait(1);
+        }
         MainData.RemoveCoin(700);
         ClickPack("دانش");
         Click("Yes");

@@ -182,9 +182,7 @@ public class PlayJobTests : SceneTest
         Open("English", 1);
         Solve(4);
         Assert.Equal(680, MainData.GetCoinCount);
-        Wait(4.5f);
-        Click("Back");
-        Wait(1);
+        Wait(5.5f);
         Assert.Contains("image: tutorial3-1", Screen());
     }
 
