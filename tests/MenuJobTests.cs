@@ -24,18 +24,6 @@ public class MenuJobTests : SceneTest
         Wait(1);
     }
 
-    void OpenFirstTable()
-    {
-        ClickPack("آغاز");
-        Click("Table 1");
-        Wait(1);
-        while (Screen().Contains("] Next:"))
-        {
-            Click("Next");
-        }
-        Wait(1);
-    }
-
     void Solve(int table, int[] pieces)
     {
         string[] options = DataStore.LoadTableFromDic((Resources.Load("tables") as BytePool).bytes, "")[table].optionButton;
@@ -84,7 +72,7 @@ public class MenuJobTests : SceneTest
     public void CoinShopBuysThroughTheMarketAndGoesBack()
     {
         StartGame();
-        OpenFirstTable();
+        Open("آغاز", 1);
         Click("Hint");
         Wait(1);
         Click("Shop");
@@ -143,7 +131,7 @@ public class MenuJobTests : SceneTest
         Command("key Escape");
         Wait(1);
         Assert.DoesNotContain("] Table 1:", Screen());
-        OpenFirstTable();
+        Open("آغاز", 1);
         Click("Hint");
         Wait(1);
         Assert.Contains("] Clue 1:", Screen());
@@ -185,7 +173,7 @@ public class MenuJobTests : SceneTest
         string rate = "آیا مایل هستید به بازی امتیاز دهید و 200 سکه هدیه بگیرید؟";
         StartGame();
         MainData.AddStar(3);
-        OpenFirstTable();
+        Open("آغاز", 1);
         Solve(1, Table1);
         Wait(1.5f);
         Assert.False(OnScreen(rate));

@@ -10,24 +10,6 @@ public class PlayJobTests : SceneTest
         return DataStore.LoadTableFromDic((Resources.Load("tables") as BytePool).bytes, null)[id];
     }
 
-    /// <summary>
-    /// Opens a pack's table from the main menu and returns the screen before any tutorial is closed.
-    /// </summary>
-    string Open(string pack, int table)
-    {
-        ClickLabel(pack);
-        Wait(1);
-        Click("Table " + table);
-        Wait(1);
-        string first = Screen();
-        while (Screen().Contains("] Next:"))
-        {
-            Click("Next");
-        }
-        Wait(1);
-        return first;
-    }
-
     void Press(int table, params int[] pieces)
     {
         foreach (int i in pieces)

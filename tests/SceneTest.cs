@@ -39,12 +39,32 @@ public abstract class SceneTest : IDisposable
         Wait(3);
         if (!keepTutorial)
         {
-            while (Screen().Contains("] Next:"))
-            {
-                Click("Next");
-            }
+            CloseTutorial();
             Wait(2);
         }
+    }
+
+    protected void CloseTutorial()
+    {
+        while (Screen().Contains("] Next:"))
+        {
+            Click("Next");
+        }
+    }
+
+    /// <summary>
+    /// Opens a pack's table from the main menu and returns the screen before any tutorial is closed.
+    /// </summary>
+    protected string Open(string pack, int table)
+    {
+        ClickLabel(pack);
+        Wait(1);
+        Click("Table " + table);
+        Wait(1);
+        string first = Screen();
+        CloseTutorial();
+        Wait(1);
+        return first;
     }
 
     /// <summary>
