@@ -63,6 +63,7 @@ public class MenuJobTests : SceneTest
         Wait(2);
         Assert.Matches(@"^: \S+\s+text: \S+\s+text: 0/1\s+image: open\s", Pack("دانش"));
         Assert.Equal(300, MainData.GetCoinCount);
+        WaitForPoolWork();
         Assert.Equal(10, DataStore.LoadData<SaveGame>("GameData").GetPackState("دانش"));
         ClickPack("دانش");
         Assert.True(OnScreen("مجموعه جدول دانش"));
@@ -226,6 +227,7 @@ public class MenuJobTests : SceneTest
 
         MainData.AddStar(1);
         Command("quit");
+        WaitForPoolWork();
         SaveGame save = DataStore.LoadData<SaveGame>("GameData");
         save.GetPackState().Remove("English");
         save.lastLockPack = 3;

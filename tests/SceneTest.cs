@@ -20,9 +20,19 @@ public abstract class SceneTest : IDisposable
     protected GameManager game;
     protected string lastScreen = "";
     GameServer server;
+    readonly int idleBusyThreads;
+
+    static SceneTest()
+    {
+        // The runner's own threads fill the pool's minimum; above it a queued save would wait for
+        // the pool to grow before it starts.
+        ThreadPool.GetMinThreads(out int workers, out int ports);
+        ThreadPool.SetMinThreads(Math.Max(workers, 32), ports);
+    }
 
     protected SceneTest()
     {
+        idleBusyThreads = BusyThreads();
         dataPath = Path.Combine(Path.GetTempPath(), "scene-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("http_proxy", null);
     }
@@ -72,6 +82,7 @@ public abstract class SceneTest : IDisposable
     /// </summary>
     protected void Restart(bool keepTutorial = false)
     {
+        WaitForPoolWork();
         Player.Command("quit");
         StartGame(keepTutorial);
     }
@@ -146,6 +157,27 @@ public abstract class SceneTest : IDisposable
         Assert.True(condition(), "condition not met in time; screen:\n" + Screen());
     }
 
+    /// <summary>
+    /// Waits in real time, bounded, until the pool threads that the game's saves, loads and network
+    /// answers run on are back to those busy when the test began.
+    /// </summary>
+    protected void WaitForPoolWork()
+    {
+        DateTime end = DateTime.Now.AddSeconds(10);
+        do
+        {
+            Thread.Sleep(50);
+        }
+        while (BusyThreads() > idleBusyThreads && DateTime.Now < end);
+    }
+
+    static int BusyThreads()
+    {
+        ThreadPool.GetMaxThreads(out int workers, out int ports);
+        ThreadPool.GetAvailableThreads(out int available, out ports);
+        return workers - available;
+    }
+
     protected bool OnScreen(string text)
     {
         return Screen().Contains(text.faConvert());
@@ -155,7 +187,7 @@ public abstract class SceneTest : IDisposable
     {
         Player.Command("quit");
         // Saves run on pool threads; they finish before the next test points the data folder elsewhere.
-        Thread.Sleep(200);
+        WaitForPoolWork();
         if (server != null)
         {
             server.Stop();
