@@ -22,14 +22,6 @@ public abstract class SceneTest : IDisposable
     GameServer server;
     readonly int idleBusyThreads;
 
-    static SceneTest()
-    {
-        // The runner's own threads fill the pool's minimum; above it a queued save would wait for
-        // the pool to grow before it starts.
-        ThreadPool.GetMinThreads(out int workers, out int ports);
-        ThreadPool.SetMinThreads(Math.Max(workers, 32), ports);
-    }
-
     protected SceneTest()
     {
         idleBusyThreads = BusyThreads();
