@@ -68,6 +68,8 @@ public class GameManager : MonoBehaviour
 
 	private static int selectedCat;
 	private Action OnMainMenuLoad;
+	// Set when CheckToUnlockPack starts an unlock animation, which releases the input panel when it ends.
+	private bool packUnlocked;
 	private EventWaitHandle waitHandle = new EventWaitHandle(true, EventResetMode.AutoReset);
 	#endregion
 
@@ -289,6 +291,7 @@ public class GameManager : MonoBehaviour
 				if (saveData.GetPackState(packages[index].name) == 0)
 				{
 					saveData.ChangeCategoryState(10, packages[index].name);
+					this.packUnlocked = true;
 					// Copied into a local so the delayed lambda keeps this pack's index rather
 					// than the loop variable, which will have moved on by the time it runs.
 					int packId = index;
@@ -383,12 +386,13 @@ public class GameManager : MonoBehaviour
 		}
 		#endregion
 		this.IgnorePanelState = true;
-		// Stars may have risen during play, so more packs may have opened; if so, the input panel
-		// is not released here but by the delayed OnMainMenuLoad or unlock animation instead.
-		int tempLock = CheckToUnlockPack(saveData.lastLockPack, this.packData, saveData, MainData.GetStarCount);
-		if (tempLock != saveData.lastLockPack)
+		// Stars may have risen during play, so more packs may have opened; if one did, or a category
+		// was completed, the input panel is not released here but by the delayed OnMainMenuLoad or
+		// unlock animation instead.
+		this.packUnlocked = false;
+		saveData.lastLockPack = CheckToUnlockPack(saveData.lastLockPack, this.packData, saveData, MainData.GetStarCount);
+		if (this.packUnlocked || OnMainMenuLoad != null)
 		{
-			saveData.lastLockPack = tempLock;
 			StartCoroutine(MainData.FadeIn(fadeSpeed, this.mainMenu.group));
 		}
 		else

@@ -198,8 +198,8 @@ public class Gameplay : MonoBehaviour
         Text endText = questionSection.GetQuestionAnswerText(questionId);
         StartCoroutine(GoToAnswer(endText));
         hintManager.DisableHint(questionId);
-        // Only a table that was not finished on load saves progress and can give the reward, and a
-        // replay only shows the smile.
+        // Only a table not yet finished saves progress and can give the reward, and a replay only
+        // shows the smile.
         if (!isSolved)
             CheckCompletenessByFile(questionId, questionState, buttomIndex);
         else
@@ -256,6 +256,8 @@ public class Gameplay : MonoBehaviour
         --solveCounter;
         if (solveCounter == -7)
         {
+            // From here a reload and replay of this table takes the simple completion path.
+            isSolved = true;
             int star = GameManager.Ins.AfterCompeletTable();
             reward.Activation = true;
             hintButton.SetActive(false);

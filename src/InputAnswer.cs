@@ -83,6 +83,7 @@ public class InputAnswer : MonoBehaviour
     /// </summary>
     public bool ResetAnswer()
     {
+        StopAllCoroutines();
         background.color = Color.white;
         bool a = (string.Empty == answerTmp);
         inputText.text = string.Empty;
@@ -130,6 +131,7 @@ public class InputAnswer : MonoBehaviour
 
         background.color = Color.white;
 
+        StopAllCoroutines();
         StartCoroutine(BackgroundAmimation(1, 1.5f,warningColor));
     }
 

@@ -323,7 +323,7 @@ public class MainData : MonoBehaviour
     {
         save.lastLockPack = 0;
         int numberOfCompeletePack = 0;
-        TextAsset metaGroupText = Resources.Load("MetaGroup") as TextAsset;
+        BytePool metaGroupText = Resources.Load("MetaGroup") as BytePool;
 
         var tableToPack = DataStore.LoadMetaGroupFromDic(metaGroupText.bytes);
         for (int i = 0; i < packData.Length; i++)
@@ -335,7 +335,7 @@ public class MainData : MonoBehaviour
             numberOfCompeletePack += FixPack(save, packData[i].name, tableGroup);
         }
         int starCount = MainData.GetStarCount;
-        var remainedStar = Mathf.Abs(numberOfCompeletePack - starCount);
+        var remainedStar = numberOfCompeletePack - starCount;
         if (remainedStar > 0)
         {
             AddStar(remainedStar);

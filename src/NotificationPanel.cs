@@ -42,6 +42,7 @@ public class NotificationPanel : MonoBehaviour
     private Sprite[] offSellSprite;
 
     private CanvasGroup group;
+    private Coroutine loadingAnimation;
     public bool Activation
     {
         get { return gameObject.activeSelf; }
@@ -91,9 +92,9 @@ public class NotificationPanel : MonoBehaviour
             Activation = false;
         };
         StartCoroutine(MainData.FadeIn(fadeSpeed, group));
-        StartCoroutine(LoadingAnimation(animSpeed));
-        // LoadSprite ends in SetBillboardTexture, which calls StopAllCoroutines and so also stops
-        // the endless loading spin and any fade still running.
+        loadingAnimation = StartCoroutine(LoadingAnimation(animSpeed));
+        // LoadSprite ends in SetBillboardTexture, which stops the endless loading spin; a fade
+        // still running goes on.
         StartCoroutine(LoadSprite(imageURL, onSelect));
     }
     public void ShowSimpleNotification(
@@ -115,7 +116,7 @@ public class NotificationPanel : MonoBehaviour
         StartCoroutine(MainData.FadeIn(fadeSpeed, group));
         // The result of this load is handed straight to SetBillboardTexture, so the billboard
         // shows whatever it returns.
-        Sprite sp = Resources.Load("Warning") as Sprite;
+        Sprite sp = Resources.Load<Sprite>("Warning");
         // onSelect gets no hide handler added here, unlike the other Show methods, so the select
         // button leaves the panel open.
         SetBillboardTexture(sp, onSelect);
@@ -174,7 +175,8 @@ public class NotificationPanel : MonoBehaviour
         download.onClick.RemoveAllListeners();
         download.onClick.AddListener(onSelect);
         loadImage.gameObject.SetActive(false);
-        StopAllCoroutines();
+        if (loadingAnimation != null)
+            StopCoroutine(loadingAnimation);
     }
     private void OnClose()
     {
@@ -185,7 +187,7 @@ public class NotificationPanel : MonoBehaviour
     {
         loadImage.gameObject.SetActive(true);
         loadImage.rotation = Quaternion.identity;
-        // Runs until stopped; only StopAllCoroutines in SetBillboardTexture or OnClose ends it.
+        // Runs until stopped by SetBillboardTexture or by StopAllCoroutines in OnClose.
         while (Application.isPlaying)
         {
             yield return null;
@@ -198,9 +200,9 @@ public class NotificationPanel : MonoBehaviour
         WWW downloader = new WWW(url);
         yield return downloader;
         Texture2D webTexture = downloader.texture;
-        // The sprite rect is fixed at 512 by 512, so the downloaded texture needs to be at least
-        // that size.
-        Rect rect = new Rect(0, 0, 512, 512);
+        downloader.Dispose();
+        // The sprite covers the whole downloaded texture, whatever its size.
+        Rect rect = new Rect(0, 0, webTexture.width, webTexture.height);
         Sprite T = Sprite.Create(webTexture, rect, new Vector2(0.5f, 0.5f));
         SetBillboardTexture(T, onSelect);
     }

@@ -27,19 +27,19 @@ public class SlideMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// onDone gets the hide handler only on its local copy, which is never registered, so this
-    /// slide has no close action here.
+    /// The next button closes the slide: it runs onDone and then hides.
     /// </summary>
     public void SetSingleSlider(Sprite sprite,UnityAction onDone)
     {
         Activation = true;
         this.background.sprite = sprite;
-        nextButton.gameObject.SetActive(false);
+        nextButton.gameObject.SetActive(true);
         nextAssistor.gameObject.SetActive(false);
         onDone += delegate
         {
             OnDone();          
         };
+        nextButton.onClick.AddListener(onDone);
     }
 
     public void SetMultiSlider(Sprite[] sprite, UnityAction onDone)
@@ -50,11 +50,14 @@ public class SlideMenu : MonoBehaviour
         // An empty sprite array throws here.
         background.sprite = showSprite[slideCounter];
         nextButton.gameObject.SetActive(true);
-        // Listeners pile up on each call because none are removed until OnDone.
+        // Listeners of an earlier call that did not end in OnDone are removed first.
+        nextButton.onClick.RemoveAllListeners();
         nextButton.onClick.AddListener(OnNext);
         nextAssistor.gameObject.SetActive(true);
+        nextAssistor.onClick.RemoveAllListeners();
         nextAssistor.onClick.AddListener(OnNext);
-        onDone += delegate
+        OnDoneTutorial = onDone;
+        OnDoneTutorial += delegate
         {
             OnDone();
         };
@@ -94,16 +97,20 @@ public class SlideMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// The next buttons hide on the last slide, so slideCounter never goes past the end through
-    /// them.
+    /// The assistor hides on the last slide, and next from there runs the caller's onDone, which
+    /// then hides the menu, so slideCounter never goes past the end.
     /// </summary>
     public void OnNext()
     {
         slideCounter++;
+        if (slideCounter == showSprite.Length)
+        {
+            OnDoneTutorial();
+            return;
+        }
         background.sprite = showSprite[slideCounter];
         if (slideCounter == showSprite.Length - 1)
         {
-            this.nextButton.gameObject.SetActive(false);
             this.nextAssistor.gameObject.SetActive(false);
         }
     }

@@ -1,11 +1,38 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using GamepalyData;
 
-public class TableAsset: ScriptableObject
+public class TableAsset: ScriptableObject, ISerializationCallbackReceiver
 {
     [SerializeField]
     public Dictionary<int,TableAssetData> tableData;
+    // Unity does not serialize a Dictionary, so its keys and values are kept in these arrays.
+    [SerializeField]
+    private int[] tableId;
+    [SerializeField]
+    private TableAssetData[] tableValue;
+
+    public void OnBeforeSerialize()
+    {
+        if (tableData != null)
+        {
+            tableId = tableData.Keys.ToArray();
+            tableValue = tableData.Values.ToArray();
+        }
+    }
+
+    public void OnAfterDeserialize()
+    {
+        if (tableId != null)
+        {
+            tableData = new Dictionary<int, TableAssetData>(tableId.Length);
+            for (int i = 0; i < tableId.Length; i++)
+            {
+                tableData[tableId[i]] = tableValue[i];
+            }
+        }
+    }
 
     public void Initilize(Dictionary<int, TableAssetData> T)
     {

@@ -17,6 +17,8 @@ public class OnlineJobTests : SceneTest
         WaitUntil(() => Regex.Matches(Screen(), @"\] Billboard:").Count == 2);
         Assert.True(OnScreen("هدیه سرور"));
         Assert.True(OnScreen("تخفیف ویژه"));
+        Wait(1);
+        Assert.All(game.GetComponentsInChildren<NotificationPanel>(), p => Assert.Equal(Vector3.one, p.transform.localScale));
         Click("Billboard");
         Wait(1);
         Assert.Equal(700, MainData.GetCoinCount);

@@ -235,5 +235,15 @@ public class PlayJobTests : SceneTest
         Click("Hint");
         Wait(1);
         Assert.Contains("] Clue 1:", Screen());
+        Click("Back");
+        Wait(1);
+        Solve(1);
+        Click("Reset");
+        Wait(1);
+        Click("Yes");
+        Wait(1);
+        Solve(1);
+        Assert.Equal(1, MainData.GetStarCount);
+        Assert.Equal(620, MainData.GetCoinCount);
     }
 }

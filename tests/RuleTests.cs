@@ -98,10 +98,37 @@ public class RuleTests : SceneTest
         Assert.Equal(3, GameManager.saveData.lastLockPack);
         Assert.Equal(new[] { 10, 0, 10, 10 }, PackStates());
         Assert.Contains("] Category Button(Clone): English\n", Screen());
+        MainData.SignThirdToturial();
         MainData.AddStar(5);
+        ClickLabel("آغاز");
+        Wait(1);
+        Click("Back");
+        Wait(3);
+        Assert.Equal(4, GameManager.saveData.lastLockPack);
+        ClickLabel("آغاز");
         Restart();
         Assert.Equal(4, GameManager.saveData.lastLockPack);
         Assert.Equal(new[] { 10, 0, 10, 10 }, PackStates());
+    }
+
+    [Fact]
+    public void SlidesEndWithTheCallersActionAndListenersDoNotPileUp()
+    {
+        StartGame();
+        SlideMenu slides = game.GetComponentInChildren<SlideMenu>(true);
+        Sprite[] sprites = SpriteListData.Load(1).spriteList;
+        int done = 0;
+        slides.SetMultiSlider(sprites, () => done++);
+        slides.SetMultiSlider(sprites, () => done++);
+        Click("Next");
+        Assert.Contains("image: tutorial1-2", Screen());
+        Click("Next");
+        Assert.Equal(1, done);
+        Assert.False(slides.Activation);
+        slides.SetSingleSlider(sprites[0], () => done++);
+        Click("Next");
+        Assert.Equal(2, done);
+        Assert.False(slides.Activation);
     }
 
     [Fact]
@@ -244,6 +271,9 @@ public class RuleTests : SceneTest
         Dictionary<string, int[]> groups = DataStore.LoadMetaGroupFromDic(Resources.Load<BytePool>("MetaGroup").bytes);
         Dictionary<int, TableAssetData> tables = DataStore.LoadTableFromDic(Resources.Load<BytePool>("tables").bytes, null);
         Assert.Equal(packs.Select(p => p.StarCost).OrderBy(c => c), packs.Select(p => p.StarCost));
+        TableAsset asset = ScriptableObject.CreateInstance<TableAsset>();
+        asset.Initilize(tables);
+        Assert.Equal(tables[4].optionButton, UnityEngine.Object.Instantiate(asset).tableData[4].optionButton);
         foreach (PackData pack in packs)
         {
             Assert.True(groups.ContainsKey(pack.name), pack.name);

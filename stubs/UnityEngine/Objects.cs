@@ -13,6 +13,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
@@ -138,6 +144,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine);
         public void StopAllCoroutines() => Coroutine.StopAll(new HashSet<MonoBehaviour> { this });
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
     }
 
     public class ScriptableObject : Object
@@ -235,7 +242,9 @@ namespace UnityEngine
             if (original is ScriptableObject asset)
             {
                 ScriptableObject copy = ScriptableObject.CreateInstance(asset.GetType());
+                (asset as ISerializationCallbackReceiver)?.OnBeforeSerialize();
                 CopyFields(asset, copy, new Dictionary<Object, Object>());
+                (copy as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 copy.name = asset.name + "(Clone)";
                 return copy;
             }
