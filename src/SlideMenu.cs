@@ -39,6 +39,7 @@ public class SlideMenu : MonoBehaviour
         {
             OnDone();          
         };
+        nextButton.onClick.RemoveAllListeners();
         nextButton.onClick.AddListener(onDone);
     }
 
