@@ -88,8 +88,8 @@ public class GameManager : MonoBehaviour
 	{
 		//multi thread loading for prevet freeze
 		this.IgnorePanelState = true;
-		byte[] tableByte = (Resources.Load("tables") as BytePool).bytes;
-		byte[] metaGroupByte = (Resources.Load("MetaGroup") as BytePool).bytes;
+		byte[] tableByte = (Resources.Load("tables") as TextAsset).bytes;
+		byte[] metaGroupByte = (Resources.Load("MetaGroup") as TextAsset).bytes;
 		// The handle starts signalled, so this first wait passes at once and resets it; it stays
 		// unsignalled until the worker below has filled tableBuffer, tableGroup and saveData.
 		this.waitHandle.WaitOne();

@@ -323,7 +323,7 @@ public class MainData : MonoBehaviour
     {
         save.lastLockPack = 0;
         int numberOfCompeletePack = 0;
-        BytePool metaGroupText = Resources.Load("MetaGroup") as BytePool;
+        TextAsset metaGroupText = Resources.Load("MetaGroup") as TextAsset;
 
         var tableToPack = DataStore.LoadMetaGroupFromDic(metaGroupText.bytes);
         for (int i = 0; i < packData.Length; i++)

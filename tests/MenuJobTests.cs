@@ -26,7 +26,7 @@ public class MenuJobTests : SceneTest
 
     void Solve(int table, int[] pieces)
     {
-        string[] options = DataStore.LoadTableFromDic((Resources.Load("tables") as BytePool).bytes, "")[table].optionButton;
+        string[] options = DataStore.LoadTableFromDic((Resources.Load("tables") as TextAsset).bytes, "")[table].optionButton;
         for (int i = 0; i < pieces.Length; i += 2)
         {
             for (int wait = 0; wait < 90 && game.IgnorePanelState; wait++)

@@ -7,7 +7,7 @@ public class PlayJobTests : SceneTest
 {
     static GamepalyData.TableAssetData Table(int id)
     {
-        return DataStore.LoadTableFromDic((Resources.Load("tables") as BytePool).bytes, null)[id];
+        return DataStore.LoadTableFromDic((Resources.Load("tables") as TextAsset).bytes, null)[id];
     }
 
     void Press(int table, params int[] pieces)

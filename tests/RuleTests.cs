@@ -268,8 +268,8 @@ public class RuleTests : SceneTest
     public void ShippedPacksHaveTableGroupsAndTablesSevenSpellableCluesAndTwentyOptions()
     {
         PackData[] packs = DataStore.LoadPackAsset();
-        Dictionary<string, int[]> groups = DataStore.LoadMetaGroupFromDic(Resources.Load<BytePool>("MetaGroup").bytes);
-        Dictionary<int, TableAssetData> tables = DataStore.LoadTableFromDic(Resources.Load<BytePool>("tables").bytes, null);
+        Dictionary<string, int[]> groups = DataStore.LoadMetaGroupFromDic(Resources.Load<TextAsset>("MetaGroup").bytes);
+        Dictionary<int, TableAssetData> tables = DataStore.LoadTableFromDic(Resources.Load<TextAsset>("tables").bytes, null);
         Assert.Equal(packs.Select(p => p.StarCost).OrderBy(c => c), packs.Select(p => p.StarCost));
         TableAsset asset = ScriptableObject.CreateInstance<TableAsset>();
         asset.Initilize(tables);

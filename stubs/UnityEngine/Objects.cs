@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using System.Text;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -153,11 +152,11 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
+    // A .bytes file under Resources, read as it is.
     public class TextAsset : Object
     {
-        public TextAsset(string text) { this.text = text; }
-        public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
+        public TextAsset(byte[] bytes) { this.bytes = bytes; }
+        public byte[] bytes { get; }
     }
 
     public class Transform : Component

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (Unity's asset loading): assets are JSON files in Resources/ beside the game.
+// Stand-in for UnityEngine.Resources (Unity's asset loading): assets are JSON files in Resources/ beside the game, and .bytes files are TextAssets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,8 +38,9 @@ namespace UnityEngine
 
         static Object Read(string path)
         {
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path + ".json");
-            if (!File.Exists(file)) return null;
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
+            if (File.Exists(file + ".bytes")) return new TextAsset(File.ReadAllBytes(file + ".bytes")) { name = Path.GetFileName(path) };
+            if (!File.Exists(file += ".json")) return null;
             try
             {
                 JObject json;

@@ -1,9 +1,0 @@
-using UnityEngine;
-
-/// <summary>
-/// Asset that holds raw data bytes.
-/// </summary>
-public class BytePool : ScriptableObject
-{
-    public byte[] bytes;
-}
