@@ -78,9 +78,7 @@ public class ChooseTable : MonoBehaviour
     {
         for (int i = 0; i < solveValue.Length; i++)
         {
-            TableButton tmp = null;
-            tmp = tableList[i];
-            tmp.SetState = solveValue[i];
+            tableList[i].SetState = solveValue[i];
         }
         for (int i = solveValue.Length; i < tableList.Length; i++)
         {

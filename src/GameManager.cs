@@ -745,8 +745,7 @@ public class GameManager : MonoBehaviour
 		this.IgnorePanelState = true;
 		SoundManager.Ins.PlayOpenPopUp();
 		this.popupMenu.Show(GameManager.fadeSpeed);
-		string message = forDoing;
-		this.popupMenu.SetData(message, true, true);
+		this.popupMenu.SetData(forDoing, true, true);
 		this.blurBackground = true;
 		this.popupMenu.SetYesData(null, () =>
 		{
@@ -835,7 +834,6 @@ public class GameManager : MonoBehaviour
 	}
 	public void UnlockAllCategoty()
 	{
-		int startUnlock = saveData.lastLockPack;
 		// Coin packs below lastLockPack may still be locked, so every pack is looked at; opened and
 		// completed packs keep their state.
 		for (int i = 0; i < this.packData.Length; i++)
@@ -843,8 +841,6 @@ public class GameManager : MonoBehaviour
 			if (saveData.GetPackState(this.packData[i].name) == 0)
 				saveData.ChangeCategoryState(10, this.packData[i].name);
 		}
-		// Plain write-back to the local; lastLockPack in saveData is not changed here.
-		startUnlock = this.packData.Length;
 
 		WriteSaveToFile(0.1f);
 		MainData.PremiumState = true;

@@ -238,7 +238,7 @@ public class Gameplay : MonoBehaviour
         int rightAnswerID = -2;
         for (int i = 0; i < Answer.Length; i++)
         {
-            bool rightAnswer = answerString == BakedAnswer[i] ? true : false;
+            bool rightAnswer = answerString == BakedAnswer[i];
 
             if (!questionSection.IsQuestionSolved(i) && rightAnswer)
             {

@@ -133,7 +133,7 @@ public class HintManager : MonoBehaviour
         {
             // The top padding follows the spacing plus 70 from the frame before.
             group.padding = new RectOffset(group.padding.left, group.padding.right, ((int)group.spacing) + 70, group.padding.bottom);
-            group.spacing = Mathf.MoveTowards(group.spacing, (float)targetValue + 0.25f, Time.deltaTime * speed * 5);
+            group.spacing = Mathf.MoveTowards(group.spacing, targetValue + 0.25f, Time.deltaTime * speed * 5);
             yield return null;
         }
 

@@ -58,8 +58,7 @@ public class MainData : MonoBehaviour
     public static int OrdinaryPresentCode {
         get
         {
-            var resault = PlayerPrefs.GetInt(presentKey);
-            return resault;
+            return PlayerPrefs.GetInt(presentKey);
         }
         set
         {
@@ -70,8 +69,7 @@ public class MainData : MonoBehaviour
     public static int DailyPresentCode {
         get
         {
-            var resault = PlayerPrefs.GetInt(dailyPresentKey);
-            return resault;
+            return PlayerPrefs.GetInt(dailyPresentKey);
         }
         set
         {
@@ -82,8 +80,7 @@ public class MainData : MonoBehaviour
     public static int VIPPresentCode {
         get
         {
-            var resault = PlayerPrefs.GetInt(vipKey);
-            return resault;
+            return PlayerPrefs.GetInt(vipKey);
         }
         set
         {
@@ -216,11 +213,9 @@ public class MainData : MonoBehaviour
     }
     public static bool SetProfileName(string userName)
     {
-        var save = false;
         PlayerPrefs.SetString(userNameKey, userName);
         PlayerPrefs.Save();
-        save = true;
-        return save;
+        return true;
     }
     public static void SetUserId(int userId)
     {

@@ -50,9 +50,8 @@ public class PurchaseManager : MonoBehaviour
         this.purchaseItem = this.GetComponentsInChildren<PurchaseItem>();
         for (int i = 0; i < data.coinPack.Length; i++)
         {
-            int index = i;
             string amount = System.Convert.ToString(data.GetPackAmount(i));
-            purchaseItem[i].Initilize(data.coinPack[i].itemId, amount,(int)data.GetPackCost(i),
+            purchaseItem[i].Initilize(data.coinPack[i].itemId, amount,data.GetPackCost(i),
             delegate (string id) { this.OnPurchaseItem(id); });
         }
         this.group = this.GetComponent<CanvasGroup>();
@@ -174,8 +173,7 @@ public class PurchaseManager : MonoBehaviour
                     // Badges are indexed like purchaseItem, so offSaleEffect needs an entry for
                     // every item that can be discounted.
                     offSaleEffect[j].Activation = true;
-                    int index = j;
-                    offSaleEffect[j].Position = purchaseItem[index].Position;
+                    offSaleEffect[j].Position = purchaseItem[j].Position;
                     // E.g. price 10000 at 30 percent gives (int)(10000 * 0.7) = 7000; precentage
                     // must be as long as packCode.
                     int offSellPrice = (int)(purchaseItem[j].Price * ((100 - precentage[i])/100f));
@@ -204,9 +202,8 @@ public class PurchaseManager : MonoBehaviour
             if (this.purchaseItem[i].ItemId == packId)
             {
                 offSaleEffect[0].Activation = true;
-                int index = i;
                 transform.localScale = Vector3.one;
-                offSaleEffect[0].Position = purchaseItem[index].Position;
+                offSaleEffect[0].Position = purchaseItem[i].Position;
                 if (!Activation)
                 {
                     transform.localScale = Vector3.zero;
