@@ -118,10 +118,10 @@ public class Gameplay : MonoBehaviour
         GameManager.currentMenu = Menus.Hint;
         SoundManager.Ins.PlayOpenHint();
         hintManager.Activation = true;
-        StartCoroutine(MainData.FadeIn(3.3f, hintManager.Group));
+        StartCoroutine(MainData.FadeIn(GameManager.fadeSpeed, hintManager.Group));
         // The gameplay fades out while the hint panel fades in, and DisableIgonrePanel runs only
         // when the fade-out ends.
-        StartCoroutine(MainData.FadeOut(3.3f, group, GameManager.Ins.DisableIgonrePanel));
+        StartCoroutine(MainData.FadeOut(GameManager.fadeSpeed, group, GameManager.Ins.DisableIgonrePanel));
     }
 
 
