@@ -85,11 +85,11 @@ public class InputAnswer : MonoBehaviour
     {
         StopAllCoroutines();
         background.color = Color.white;
-        bool a = (string.Empty == answerTmp);
+        bool wasEmpty = (string.Empty == answerTmp);
         inputText.text = string.Empty;
         placeHolder.text = string.Empty;
         answerTmp = string.Empty;
-        return a;
+        return wasEmpty;
     }
 
 

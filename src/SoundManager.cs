@@ -34,7 +34,7 @@ public class SoundManager : MonoBehaviour
     AudioListener listener;
     AudioSource source;
     AudioSource unlockSound;
-    private static SoundManager refBuffer;
+    private static SoundManager instance;
     private int lastMusicIndex;
     #endregion
     #region Property
@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour
     {
         get
         {
-            return refBuffer;
+            return instance;
         }
     }
     /// <summary>
@@ -75,7 +75,7 @@ public class SoundManager : MonoBehaviour
         unlockSound = gameObject.AddComponent<AudioSource>();
         unlockSound.clip = unlockPackClip;
         listener.enabled = true;
-        refBuffer = this;
+        instance = this;
         // Plays and then stops the table-complete music, which leaves gameplay music stopped and
         // reward music silent.
         PlayCompeleteTableMusic();
