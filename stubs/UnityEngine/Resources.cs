@@ -40,7 +40,8 @@ namespace UnityEngine
         {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
             if (File.Exists(file + ".bytes")) return new TextAsset(File.ReadAllBytes(file + ".bytes")) { name = Path.GetFileName(path) };
-            if (!File.Exists(file += ".json")) return null;
+            file += ".json";
+            if (!File.Exists(file)) return null;
             try
             {
                 JObject json;
